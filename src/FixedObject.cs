@@ -9,6 +9,7 @@ public class FixedObject : Object
     internal override void Initialize(ObjectStats objectStatsIn)
     {
         base.Initialize(objectStatsIn);
+        SetVisibleMesh(true);
         // Sets initial prices so tradeData is filled before any carrier reads it.
         CalculateTradeDemands();
     }

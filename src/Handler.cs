@@ -368,6 +368,8 @@ public class Handler : MonoBehaviour
         }
         // Cleared only after the loop, because the loop iterates this same list.
         toWipeOnReInitialize.Clear();
+        // Spots retired in the last run rejoin, in spawn order, so a replay scans the same spots.
+        resourceSpots = fixedObjects.FindAll(spot => spot.GetObjectType() == ObjectType.ResourceSpot);
         #endregion
 
         // Counts reset before respawning, so the faction and type tallies cover only this run's
