@@ -73,7 +73,7 @@ public class Object : MonoBehaviour
             lineRenderer.SetPosition(0, objectStats.position);
             lineRenderer.SetPosition(1, objectStats.target.position);
 
-            lineRenderer.enabled = UIManager.Instance.showAllEffects;
+            lineRenderer.enabled = UIManager.Instance.showAllEffects || highlighted;
             trailRenderer.enabled = UIManager.Instance.showAllEffects;
 
             // With effects hidden, a selected object reapplies its selection so its line and trail
