@@ -9,11 +9,6 @@ namespace UnityEngine
 {
     public static class Time
     {
-        public static float time
-        {
-            get { return (float)timeAsDouble; }
-        }
-
         public static double timeAsDouble { get; internal set; }
         public static float deltaTime { get; internal set; }
         public static int frameCount { get; internal set; }

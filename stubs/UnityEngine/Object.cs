@@ -62,11 +62,6 @@ namespace UnityEngine
         {
             return !(obj is null) && !obj.destroyed;
         }
-
-        public override string ToString()
-        {
-            return name + " (" + GetType().Name + ")";
-        }
     }
 #pragma warning restore 660, 661
 
@@ -75,10 +70,6 @@ namespace UnityEngine
         internal readonly List<Component> components = new List<Component>();
         internal bool isAsset;
         bool active = true;
-
-        public GameObject() : this("New Game Object")
-        {
-        }
 
         public GameObject(string name, params Type[] componentTypes)
         {

@@ -6,7 +6,6 @@ namespace UnityEngine
 {
     public static class Random
     {
-        [Serializable]
         public struct State
         {
             internal uint s0;
@@ -41,12 +40,12 @@ namespace UnityEngine
         /// <summary> A float from min to max, both included. </summary>
         public static float Range(float min, float max)
         {
-            return min + (max - min) * value;
+            return min + (max - min) * Value();
         }
 
-        public static float value
+        static float Value()
         {
-            get { return (Next() & 0xFFFFFF) / (float)0xFFFFFF; }
+            return (Next() & 0xFFFFFF) / (float)0xFFFFFF;
         }
 
         /// <summary> A point in the circle of radius 1, spread evenly over its area. </summary>
@@ -54,8 +53,8 @@ namespace UnityEngine
         {
             get
             {
-                double angle = value * 2 * Math.PI;
-                double radius = Math.Sqrt(value);
+                double angle = Value() * 2 * Math.PI;
+                double radius = Math.Sqrt(Value());
                 return new Vector2((float)(radius * Math.Cos(angle)), (float)(radius * Math.Sin(angle)));
             }
         }

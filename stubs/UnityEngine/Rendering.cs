@@ -25,11 +25,6 @@ namespace UnityEngine
         {
             colors[propertyName] = color;
         }
-
-        public Color GetColor(string propertyName)
-        {
-            return colors.TryGetValue(propertyName, out Color color) ? color : Color.white;
-        }
     }
 
     public class Mesh : Object
@@ -78,11 +73,6 @@ namespace UnityEngine
         public void SetPosition(int index, Vector3 position)
         {
             positions[index] = position;
-        }
-
-        public Vector3 GetPosition(int index)
-        {
-            return positions[index];
         }
     }
 
@@ -133,7 +123,7 @@ namespace UnityEngine
     /// <summary> A perspective camera looking along its forward axis, 60 degrees high. </summary>
     public class Camera : Behaviour
     {
-        public float fieldOfView { get; set; } = 60;
+        const float fieldOfView = 60;
 
         public static Camera main
         {

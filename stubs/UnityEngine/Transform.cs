@@ -83,11 +83,6 @@ namespace UnityEngine
             set { localRotationValue = parentTransform == null ? value : Quaternion.Inverse(parentTransform.rotation) * value; }
         }
 
-        public Vector3 forward
-        {
-            get { return rotation * Vector3.forward; }
-        }
-
         /// <summary> Turns the forward axis toward the point, keeping world up. </summary>
         public void LookAt(Vector3 worldPosition)
         {

@@ -38,14 +38,13 @@ namespace UnityEngine.UI
     {
         float sliderValue;
 
-        public float minValue { get; set; }
         public float maxValue { get; set; } = 1;
 
-        /// <summary> Kept within minValue..maxValue. </summary>
+        /// <summary> Kept within 0..maxValue. </summary>
         public float value
         {
             get { return sliderValue; }
-            set { sliderValue = Mathf.Clamp(value, minValue, maxValue); }
+            set { sliderValue = Mathf.Clamp(value, 0, maxValue); }
         }
     }
 
