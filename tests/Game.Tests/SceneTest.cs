@@ -55,7 +55,7 @@ public abstract class SceneTest
         return Host.FindAll<Object>().FindAll(unit => unit.GetObjectType() == type).Count;
     }
 
-    /// <summary> Every unit's position, state, task and stocks. </summary>
+    /// <summary> Every unit's position, state, task, stocks and visibility. </summary>
     protected static string Snapshot()
     {
         var snapshot = new StringBuilder();
@@ -63,7 +63,8 @@ public abstract class SceneTest
         {
             ObjectStats stats = unit.ObjectStats;
             snapshot.AppendLine(unit.name + " " + unit.transform.position + " " + stats.behaviourState + " " + stats.currentTask + " "
-                + stats.currency + " " + stats.resource + " " + stats.product + " " + stats.turnsBeforeResupplyRemaining);
+                + stats.currency + " " + stats.resource + " " + stats.product + " " + stats.turnsBeforeResupplyRemaining
+                + " " + unit.GetComponent<MeshRenderer>().enabled);
         }
         return snapshot.ToString();
     }

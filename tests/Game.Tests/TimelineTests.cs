@@ -73,16 +73,16 @@ public class TimelineTests : SceneTest
     [Fact]
     public void SeekRunsLongJumpsInChunksAndSeekingBackReachesTheSameState()
     {
-        string printed = Seek(450);
+        string printed = Seek(1500);
 
-        Assert.Contains("Skipping to: 450 Loading... 0%", printed);
-        Assert.Contains("Skipping to: 450 Loading... 66%", printed);
-        Assert.EndsWith("Frame: 450", printed.Split("Frame Text: ")[^1].Split('\n')[0].Trim());
-        Assert.Equal(450, scene.slider.value);
+        Assert.Contains("Skipping to: 1500 Loading... 0%", printed);
+        Assert.Contains("Skipping to: 1500 Loading... 60%", printed);
+        Assert.EndsWith("Frame: 1500", printed.Split("Frame Text: ")[^1].Split('\n')[0].Trim());
+        Assert.Equal(1500, scene.slider.value);
         string direct = Snapshot();
 
-        Seek(900);
-        Seek(450);
+        Seek(1600);
+        Seek(1500);
         Assert.Equal(direct, Snapshot());
     }
 
