@@ -254,6 +254,10 @@ namespace UnityEngine
                     {
                         value = mapped;
                     }
+                    else if (value is Array array)
+                    {
+                        value = array.Clone();
+                    }
                     field.SetValue(target, value);
                 }
             }
