@@ -30,10 +30,6 @@ namespace UnityEngine
             {
                 component.gameObject.RemoveComponent(component);
             }
-            else
-            {
-                obj.destroyed = true;
-            }
         }
 
         /// <summary> Clones a GameObject with its children and components, field values copied. </summary>
@@ -113,11 +109,6 @@ namespace UnityEngine
             {
                 Host.ActiveChanged(this, activeInHierarchy);
             }
-        }
-
-        public T AddComponent<T>() where T : Component
-        {
-            return (T)AddComponent(typeof(T));
         }
 
         public Component AddComponent(Type type)
