@@ -96,6 +96,9 @@ public class Program
             case "reset":
                 scene.uiManager.Reset();
                 break;
+            case "restart":
+                scene.handler.StartSimFromTarget();
+                break;
             case "faster":
             case "slower":
                 scene.handler.PlaybackSpeed(words[0] == "faster");
@@ -200,7 +203,7 @@ public class Program
         }
     }
 
-    /// <summary> The renderer's part: the camera, the visible UI images and every object on screen. </summary>
+    /// <summary> The renderer's part: the camera, the visible UI images and every object on screen, with its drawn line and trail. </summary>
     void Look()
     {
         Transform camera = scene.mainCamera.transform;
@@ -220,7 +223,8 @@ public class Program
             if (unit.GetComponent<MeshRenderer>().enabled && point.z > 0
                 && point.x >= 0 && point.x < Screen.width && point.y >= 0 && point.y < Screen.height)
             {
-                output.WriteLine(unit.name + " at " + string.Format(CultureInfo.InvariantCulture, "{0:F0} {1:F0}", point.x, point.y));
+                output.WriteLine(unit.name + " at " + string.Format(CultureInfo.InvariantCulture, "{0:F0} {1:F0}", point.x, point.y)
+                    + (unit.GetComponent<LineRenderer>().enabled ? " line" : "") + (unit.GetComponent<TrailRenderer>().enabled ? " trail" : ""));
             }
         }
     }

@@ -48,6 +48,13 @@ public class Selected : MonoBehaviour
                 UpdateText();
             }
         }
+        else if ((object)selectedObject != null)
+        {
+            // A selection destroyed by a replay drops its UI and tracking as well.
+            selectedObject = null;
+            EnableSelectedText(false);
+            UIManager.Instance.StartStopSelectedTracking(false);
+        }
     }
 
     public Object GetSelected()

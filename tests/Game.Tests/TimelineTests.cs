@@ -150,6 +150,27 @@ public class TimelineTests : SceneTest
         Assert.False(GameObjectNamed("Faction Buttons").activeSelf);
     }
 
+    [Fact]
+    public void RestartReplaysToTheCurrentFrameWithTheNewSettingsAndStopsPlayback()
+    {
+        Seek(500);
+        Run("factions on");
+        string printed = Run("restart");
+        Assert.Equal(500, Handler.currentFrame);
+        Assert.Contains("Faction Text: Crimson Union:", printed);
+        Assert.Equal(4, Count(ObjectType.Settler));
+        string restarted = Snapshot();
+        Run("reset");
+        Seek(500);
+        Assert.Equal(restarted, Snapshot());
+
+        Run("play", "wait 0.5");
+        int playedTo = Handler.currentFrame;
+        Run("restart", "wait 0.5");
+        Assert.False(Handler.playing);
+        Assert.Equal(playedTo, Handler.currentFrame);
+    }
+
     static GameObject GameObjectNamed(string name)
     {
         return Host.FindAll<Transform>().Find(transform => transform.name == name).gameObject;

@@ -36,6 +36,10 @@ public class ViewTests : SceneTest
         Assert.True(ImageNamed("Selected Ring").enabled);
         Assert.Contains("Selected Text: (hidden)", Run("click " + At(station)));
         Assert.False(station.selected);
+
+        Run("click " + At(station));
+        Assert.Contains("Selected Text: (hidden)", Seek(50));
+        Assert.False(ImageNamed("Selected Ring").enabled);
     }
 
     [Fact]
@@ -43,15 +47,14 @@ public class ViewTests : SceneTest
     {
         Seek(100);
         FixedObject station = Unit<FixedObject>("Station 1");
-        LineRenderer gathererLine = Unit<MoveableObject>("Gatherer 1").GetComponent<LineRenderer>();
         Run("click " + At(station));
 
         Run("effects on", "forward");
-        Assert.True(gathererLine.enabled);
+        Assert.Matches(@"Gatherer 1 at \d+ \d+ line trail\r?\n", Run("look"));
         Run("effects off", "forward");
-        Assert.False(gathererLine.enabled);
-        Assert.True(station.GetComponent<LineRenderer>().enabled);
-        Assert.True(station.GetComponent<TrailRenderer>().enabled);
+        string look = Run("look");
+        Assert.Matches(@"Gatherer 1 at \d+ \d+\r?\n", look);
+        Assert.Matches(@"Station 1 at \d+ \d+ line trail\r?\n", look);
     }
 
     [Fact]
@@ -173,6 +176,7 @@ public class ViewTests : SceneTest
         Assert.InRange(Handler.currentFrame, 100, 110);
         Run("wait 1.1");
         Assert.True(Handler.playing);
+        Assert.Equal(Unit<MoveableObject>("Gatherer 1").transform.position.x + 5, CameraControl.Instance.transform.position.x, 3);
         Run("slides show", "wait 1");
         Assert.Equal(-600, panel.localPosition.y);
         Assert.False(overview.activeSelf);
