@@ -102,6 +102,7 @@ public class DataObject : Object
         Handler.Instance.RemoveFromInactiveData(this);
 
         objectStats.home = source;
+        objectStats.objectData = new ObjectData(source, resource, product);
         objectStats.position = source.transform.position;
         objectStats.work = target;
         objectStats.target = target.transform;

@@ -35,9 +35,8 @@ public class MoveBehaviour : BaseBehaviour
         {
             // Move failed. Scan for a new free space or find a way around
             bool verticalAngle = false;
-            // Any integer modulo 1 is 0, so this is always true and every detour includes vertical
-            // tilt.
-            if (objectStats.currentStateAttempts % 1 == 0)
+            // Every other attempt tilts vertically; the rest try side angles in the plane.
+            if (objectStats.currentStateAttempts % 2 == 0)
             {
                 verticalAngle = true;
             }

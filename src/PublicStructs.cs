@@ -95,6 +95,7 @@ public struct ObjectStats
 
     public string objDescription;
     public TradeData tradeData;
+    public ObjectData objectData; // what a scan probe looks for.
 
     public int currentTask; // This lets them do tasks in "sequential order" as needed or desired.
     public int turnsBeforeResupplyRemaining; // Counter when out of resource...

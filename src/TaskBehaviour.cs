@@ -282,7 +282,7 @@ public class TaskBehaviour : BaseBehaviour
     private static ObjectStats ScanForObjectTask(ObjectStats objectStats, out bool continueThisBehaviour)
     {
         continueThisBehaviour = true;
-        if (objectStats.target.GetComponent<Object>().GetObjectType() == ObjectType.ResourceSpot)
+        if (objectStats.objectData.resource && objectStats.target.GetComponent<Object>().GetObjectType() == ObjectType.ResourceSpot)
         {
             objectStats.target.GetComponent<Object>().SendReturnProbe(objectStats.home);
         }

@@ -177,6 +177,19 @@ public class EconomyTests : SceneTest
         Assert.Equal(40, ActiveCarriers());
     }
 
+    [Fact]
+    public void AProbeScanningForProductOnlyReportsNoResourceSpotBack()
+    {
+        MoveableObject settler = Unit<MoveableObject>("Settler 1");
+        DataObject probe = Host.FindAll<DataObject>()[0];
+        probe.ReceiveTaskScanForResourceSpots(settler, Unit<FixedObject>("Resource Spot 1"), false, true);
+
+        scene.assets.data.taskBehaviours[1].PerformBehaviourAndContinue(probe.ObjectStats, probe.ObjectConfig, out ObjectStats scanned);
+
+        Assert.Equal(BehaviourState.TaskDone, scanned.behaviourState);
+        Assert.Equal(1, ActiveCarriers());
+    }
+
     static int ActiveCarriers()
     {
         return Host.FindAll<DataObject>().FindAll(carrier => carrier.ObjectStats.behaviourState != BehaviourState.Inactive).Count;
