@@ -402,26 +402,26 @@ public class Handler : MonoBehaviour
         UnityEngine.Random.InitState(seed);
 
         //?? Fixed
-        foreach (var objectToInitializeF in fixedObjects)
+        foreach (var fixedToInitialize in fixedObjects)
         {
             float positionArea = 30;
-            if (objectToInitializeF.ObjectConfig.ObjectType == ObjectType.ResourceSpot)
+            if (fixedToInitialize.ObjectConfig.ObjectType == ObjectType.ResourceSpot)
             {
                 // Resource spots are scattered over radius 600, against 30 for other fixed
                 // objects.
                 positionArea *= 20;
             }
 
-            InitializeFixedObject(objectToInitializeF, positionArea, Vector3.zero, currentFaction);
+            InitializeFixedObject(fixedToInitialize, positionArea, Vector3.zero, currentFaction);
         }
 
         //?? MoveableObjects 
         int i = currentFaction; // Factions to spawn in
         // Each moveable takes the next faction number. In faction mode, settler k lands in faction
         // 1 + k, so that faction must exist in factions.
-        foreach (var objectToInitializeM in moveableObjects)
+        foreach (var moveableToInitialize in moveableObjects)
         {
-            InitializeMoveableObject(objectToInitializeM, null, i);
+            InitializeMoveableObject(moveableToInitialize, null, i);
             i++;
         }
 
@@ -509,11 +509,11 @@ public class Handler : MonoBehaviour
         {
             // This needs at least one station: Range(0, 0) returns 0 and stations[0] would then be
             // out of range.
-            var homeTo0 = UnityEngine.Random.Range(0, stations.Count);
-            chosenHome = stations[homeTo0];
+            var homeIndex = UnityEngine.Random.Range(0, stations.Count);
+            chosenHome = stations[homeIndex];
             // Work is the next station, wrapping around. With 3 stations, home 2 gives work 0.
             // With 1 station, home and work are the same.
-            chosenWork = stations[(homeTo0 + 1) % stations.Count]; //Work in next station.
+            chosenWork = stations[(homeIndex + 1) % stations.Count]; //Work in next station.
         }
 
         //Place randomly
@@ -545,15 +545,15 @@ public class Handler : MonoBehaviour
 
     void InitializeDataObject(DataObject dataObj)
     {
-        int omForBaseFaction = 0;
+        int homeSpotIndex = 0;
         // This needs at least one resource spot. With exactly one, home and work are the same
         // spot.
-        Object testHome = resourceSpots[omForBaseFaction];
-        Object testWork = resourceSpots[(omForBaseFaction + 1) % resourceSpots.Count];
+        Object homeSpot = resourceSpots[homeSpotIndex];
+        Object workSpot = resourceSpots[(homeSpotIndex + 1) % resourceSpots.Count];
         Vector3 startPos = Vector3.zero;
 
         activeDataObjects.Add(dataObj);
-        dataObj.Initialize(CalculateObjectStats(dataObj, testHome, testWork, startPos, 0));
+        dataObj.Initialize(CalculateObjectStats(dataObj, homeSpot, workSpot, startPos, 0));
         factions[dataObj.ObjectStats.factionNumber].numberOfObjectsOfTypeInFaction[ObjectType.Data]++;
     }
 
@@ -565,7 +565,7 @@ public class Handler : MonoBehaviour
             self = objectIn,
             scanDir = 1,
             currentStateAttempts = 0,
-            collRadius = objectIn.ObjectConfig.GetSize,
+            collRadius = objectIn.ObjectConfig.CollisionRadius,
             localFrame = currentFrame,
             //Startvalues
             home = homeIn,

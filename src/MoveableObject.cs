@@ -123,9 +123,9 @@ public class MoveableObject : Object
                         int currentValue = thisSellGoods * Handler.Instance.marketPrices.
                             GetPriceWithCustomProfits(objectStats.tradeData.buying, objectStats.tradeData.buyPricePercent);
 
-                        int val = incomingValue - currentValue;
+                        int valueGain = incomingValue - currentValue;
 
-                        if ((incomingMagnitude < currentMagnitude && val >= 0) || val > 1000)
+                        if ((incomingMagnitude < currentMagnitude && valueGain >= 0) || valueGain > 1000)
                         {
                             // Continue below in function
                         }
@@ -146,13 +146,13 @@ public class MoveableObject : Object
                         int currentValue = thisBuyGoods * Handler.Instance.marketPrices.
                             GetPriceWithCustomProfits(objectStats.tradeData.selling, objectStats.tradeData.sellPricePercent);
 
-                        int val = incomingValue - currentValue;
+                        int valueGain = incomingValue - currentValue;
 
-                        if (incomingMagnitude < currentMagnitude && val >= 0)
+                        if (incomingMagnitude < currentMagnitude && valueGain >= 0)
                         {
                             // Continue below in function
                         }
-                        else if (val > 1000)
+                        else if (valueGain > 1000)
                         {
                             // Continue below in function
                         }

@@ -100,10 +100,9 @@ public struct ObjectConfig
     }
 
     /// <summary>
-    /// Despite the name this is the collision radius derived from the size parameters, not a raw
-    /// size.
+    /// The collision radius derived from the size parameters.
     /// </summary>
-    public readonly float GetSize
+    public readonly float CollisionRadius
     {
         get
         {

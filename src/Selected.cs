@@ -83,10 +83,10 @@ public class Selected : MonoBehaviour
 
         if (Physics.Raycast(ray, out hit))
         {
-            Object tempObject = hit.collider.GetComponent<Object>();
+            Object hitObject = hit.collider.GetComponent<Object>();
             // Clicking the selected unit again deselects it; a hit on something without Object
             // while nothing is selected also lands here.
-            if (tempObject == selectedObject)
+            if (hitObject == selectedObject)
             {
                 if (selectedObject)
                 {
@@ -97,15 +97,15 @@ public class Selected : MonoBehaviour
                 return;
             }
 
-            if (tempObject)
+            if (hitObject)
             {
-                if (tempObject != selectedObject)
+                if (hitObject != selectedObject)
                 {
                     if (selectedObject)
                     {
                         selectedObject.Selected(false);
                     }
-                    selectedObject = tempObject;
+                    selectedObject = hitObject;
                     selectedObject.Selected(true);
                     // A new selection stops any tracking of the previous one.
                     UIManager.Instance.StartStopSelectedTracking(false);

@@ -84,7 +84,7 @@ public class TaskBehaviour : BaseBehaviour
         // still finishes.
         if (objectStats.product > 100)
         {
-            int multiple = 10;
+            int productCost = 10;
             ObjectType typeToSpawn = ObjectType.Gatherer;
             // The spawn count is checked before incrementing, so the 5th, 10th, 15th and 20th
             // children are settlers costing 100 product; the 25th and later multiples of 5 fall
@@ -92,14 +92,14 @@ public class TaskBehaviour : BaseBehaviour
             if ((objectStats.childrenSpawned + 1) % 5 == 0 && objectStats.childrenSpawned < 20)
             {
                 typeToSpawn = ObjectType.Settler;
-                multiple = 100;
+                productCost = 100;
             }
             else if ((objectStats.childrenSpawned + 1) % 9 == 0)
             {
                 typeToSpawn = ObjectType.Trader;
             }
             objectStats.childrenSpawned++;
-            objectStats.product -= multiple;
+            objectStats.product -= productCost;
             // The cast assumes the spawning object is a FixedObject; a moveable self would throw
             // here.
             Handler.Instance.SpawnAndInitializeMoveable((FixedObject)objectStats.self, typeToSpawn, objectStats.factionNumber);

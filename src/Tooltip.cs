@@ -29,18 +29,18 @@ public class Tooltip : MonoBehaviour
 
         if (Physics.Raycast(ray, out hit))
         {
-            Object tempObject = hit.collider.GetComponent<Object>();
-            if (tempObject)
+            Object hitObject = hit.collider.GetComponent<Object>();
+            if (hitObject)
             {
                 // Highlight switches only on change so the previous object is always
                 // unhighlighted.
-                if (tempObject != mousedOverObject)
+                if (hitObject != mousedOverObject)
                 {
                     if (mousedOverObject)
                     {
                         mousedOverObject.Highlight(false);
                     }
-                    mousedOverObject = tempObject;
+                    mousedOverObject = hitObject;
                     mousedOverObject.Highlight(true);
                 }
                 // Text is rebuilt every frame while hovering so values stay current.

@@ -138,7 +138,7 @@ public class UIManager : MonoBehaviour
         // Stays 0 unless faction mode is active, so a stale displayFaction from an earlier faction
         // run is ignored in natural mode.
         int displayedFaction = 0;
-        int totalFactions = 0;
+        int totalSettlements = 0;
         int totalTraders = 0;
         int totalGatherers = 0;
         int totalSettlers = 0;
@@ -168,7 +168,7 @@ public class UIManager : MonoBehaviour
             
             for (int i = 0; i < Handler.Instance.factions.Count; i++)
             {
-                totalFactions += Handler.Instance.factions[i].numberOfObjectsOfTypeInFaction[ObjectType.Station];
+                totalSettlements += Handler.Instance.factions[i].numberOfObjectsOfTypeInFaction[ObjectType.Station];
                 totalTraders += Handler.Instance.factions[i].numberOfObjectsOfTypeInFaction[ObjectType.Trader];
                 totalGatherers += Handler.Instance.factions[i].numberOfObjectsOfTypeInFaction[ObjectType.Gatherer];
                 totalSettlers += Handler.Instance.factions[i].numberOfObjectsOfTypeInFaction[ObjectType.Settler];
@@ -178,7 +178,7 @@ public class UIManager : MonoBehaviour
             factionUIBG.color = Handler.Instance.factions[displayedFaction].color;
 
             factionText.text = Handler.Instance.factions[displayedFaction].factionName + ":" +
-                "\nSettlements: " + totalFactions +
+                "\nSettlements: " + totalSettlements +
                 "\nGatherers: " + totalGatherers +
                 "\nTraders: " + totalTraders +
                 "\nSettlers: " + totalSettlers +
@@ -258,13 +258,13 @@ public class UIManager : MonoBehaviour
         bool ret = false;
         // Returns false and leaves the current tracking untouched when no object of this type is
         // found.
-        Object selectcable = Handler.Instance.GetRandomObjectOfType(objectType);
-        if (selectcable != null)
+        Object selectable = Handler.Instance.GetRandomObjectOfType(objectType);
+        if (selectable != null)
         {
             // Tracking is stopped before the new selection and restarted after, so the camera
             // picks up the new transform rather than the old one.
             StartStopSelectedTracking(false);
-            selected.SelectThisObjectAndTrack(selectcable);
+            selected.SelectThisObjectAndTrack(selectable);
             StartStopSelectedTracking(true);
             ret = true;
         }    
@@ -293,23 +293,23 @@ public class UIManager : MonoBehaviour
             toggle.isOn = track;
         }
 
-        Object tball = null;
+        Object trackedObject = null;
 
         if (track)
         {
             // Nothing is selected when track is false, so the camera is always given a null target
             // on stop.
-            tball = selected.GetSelected();
+            trackedObject = selected.GetSelected();
         }
 
         Transform trans = null;
-        if (tball != null)
+        if (trackedObject != null)
         {
-            trackedType = tball.GetObjectType();
+            trackedType = trackedObject.GetObjectType();
 
-            if (tball && track)
+            if (trackedObject && track)
             {
-                trans = tball.transform;
+                trans = trackedObject.transform;
             }
         }
 
