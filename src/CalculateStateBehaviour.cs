@@ -6,8 +6,6 @@ public class CalculateStateBehaviour : BaseBehaviour
     public override bool PerformBehaviourAndContinue(ObjectStats objectStats, ObjectConfig objectConfig,
         out ObjectStats modifiedObjectStats)
     {
-        bool val = true;
-
         switch (objectStats.behaviourState)
         {
             case BehaviourState.Moved:
@@ -24,7 +22,7 @@ public class CalculateStateBehaviour : BaseBehaviour
         }
 
         modifiedObjectStats = objectStats;
-        return val;
+        return true;
     }
 
     /// <summary>

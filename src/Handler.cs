@@ -336,8 +336,7 @@ public class Handler : MonoBehaviour
         #region  Wipe and re-initialize
         // The object's concrete list is not tracked, so it is removed from every typed list.
         // Remove on an absent item does nothing.
-        var objectsInWipe = toWipeOnReInitialize;
-        foreach (var item in objectsInWipe)
+        foreach (var item in toWipeOnReInitialize)
         {
             objects.Remove(item);
             activeObjects.Remove(item);
@@ -659,18 +658,14 @@ public class Handler : MonoBehaviour
         var objectSpawned = SpawnMoveable(1, objectConfig, false);
 
         //Initialize stuff
-        var moveablesToInitialize = new List<MoveableObject>();
-        moveablesToInitialize.AddRange(objectSpawned);
-
-        foreach (var moveable in moveablesToInitialize)
+        foreach (var moveable in objectSpawned)
         {
             InitializeMoveableObject(moveable, objectSpawner, factionNumber);
         }
 
         // Saved again so consecutive runtime spawns draw from one shared, replayable stream.
         prevState = UnityEngine.Random.state; // save state for future spawning
-        var toReturn = objectSpawned[0];
-        return toReturn;
+        return objectSpawned[0];
     }
     #endregion
     //- 
@@ -790,7 +785,7 @@ public class Handler : MonoBehaviour
                 }
 
                 //Update skipper progress
-                int progress = (int)(100 - (float)(currentFrame - trueTarget) / initDiff * 100);
+                int progress = (int)(100 - (currentFrame - trueTarget) / initDiff * 100);
                 Actions.Skipping(progress, trueTarget);
             }
             else if (skipping) //Ending skipping
@@ -936,10 +931,8 @@ public class Handler : MonoBehaviour
         dataInactive[0].ReceiveTaskReturnProbing(target, source);
     }
 
-    internal void AssignDataTaskLookForResourceSpot(Object source, float maxRangeIn, float minRangeIn, bool resource, bool product)
+    internal void AssignDataTaskLookForResourceSpot(Object source, float maxRange, float minRange, bool resource, bool product)
     {
-        var maxRange = maxRangeIn;
-        var minRange = minRangeIn;
         var rawList = new List<FixedObject>();
         foreach (var resourceSpot in resourceSpots)
         {
@@ -979,10 +972,9 @@ public class Handler : MonoBehaviour
     /// <summary>
     /// Sends assigned data to all moveable objects under a certain range.
     /// </summary>
-    /// <param name="rangeIn">Range from the originating instantiator.</param>
-    internal void AssignDataTaskTradeDataToTraders(TradeData tradeData, float rangeIn, bool toTraders, bool toGatherers)
+    /// <param name="maxRange">Range from the originating instantiator.</param>
+    internal void AssignDataTaskTradeDataToTraders(TradeData tradeData, float maxRange, bool toTraders, bool toGatherers)
     {
-        var maxRange = rangeIn;
         var rawList = new List<MoveableObject>();
         foreach (var moveableObj in moveableObjects)
         {

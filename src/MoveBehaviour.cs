@@ -15,7 +15,6 @@ public class MoveBehaviour : BaseBehaviour
     public override bool PerformBehaviourAndContinue(ObjectStats objectStats, ObjectConfig objectConfig,
         out ObjectStats modifiedObjectStats)
     {
-        bool val = true;
         bool methodSuccess = false;
         
         if (ignoreCollision)
@@ -104,7 +103,7 @@ public class MoveBehaviour : BaseBehaviour
         
 
         modifiedObjectStats = objectStats;
-        return val;
+        return true;
     }
 
     private Vector3 GetPos(ObjectStats objectStats, ObjectConfig objectConfig)

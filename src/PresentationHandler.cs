@@ -64,8 +64,7 @@ public class PresentationHandler : MonoBehaviour
             visible = true;
         }        
 
-        float val = Mathf.Lerp(hiddenY, showingY, lerpTimer);
-        rect.localPosition = new Vector2(0, val);
+        rect.localPosition = new Vector2(0, Mathf.Lerp(hiddenY, showingY, lerpTimer));
     }
 
     public void Clicked(int buttonParameter)

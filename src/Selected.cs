@@ -131,8 +131,7 @@ public class Selected : MonoBehaviour
     void UpdateText()
     {
         // Requires a selected object; callers only reach this when one is set.
-        string toSet = selectedObject.GetStringForTooltip();
-        selectedText.text = toSet;
+        selectedText.text = selectedObject.GetStringForTooltip();
     }
 
     void EnableDisable(bool enable)

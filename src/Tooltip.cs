@@ -81,8 +81,7 @@ public class Tooltip : MonoBehaviour
         if (enable)
         {
             EnableDisable(true);
-            string toSet = mousedOverObject.GetStringForTooltip();
-            tooltipText.text = toSet;
+            tooltipText.text = mousedOverObject.GetStringForTooltip();
 
         }
         else
