@@ -65,45 +65,41 @@ public class FixedObject : Object
     {
         if (GetObjectType() == ObjectType.Refiner)
         {
-            int product = 500;
-            int resource = 500;
-            Goods buying = objectConfig.Buying;
-            Goods selling = objectConfig.Selling;
+            int sell = 500;
+            int buy = 500;
 
             if (objectStats.resource > 500)
             {
-                resource = 250;
+                buy = 250;
             }
             else if (objectStats.resource < 10)
             {
-                resource = 1000;
+                buy = 1000;
             }
             else if (objectStats.resource < 50)
             {
-                resource = 750;
+                buy = 750;
             }
 
             if (objectStats.product > 30)
             {
-                product = 200;
+                sell = 200;
             }
             else if (objectStats.product < 15)
             {
-                product = 150;
+                sell = 150;
             }
 
-            TradeData newTrade = new TradeData()
+            objectStats.tradeData = new TradeData()
             {
                 source = objectStats.self,
-                buyPricePercent = resource,
-                sellPricePercent = product,
+                buyPricePercent = buy,
+                sellPricePercent = sell,
                 buyAmount = 10,
                 sellAmount = 10,
-                buying = buying,
-                selling = selling
+                buying = objectConfig.Buying,
+                selling = objectConfig.Selling
             };
-
-            objectStats.tradeData = newTrade;
         }
         else if (GetObjectType() == ObjectType.Station)
         {
@@ -121,7 +117,7 @@ public class FixedObject : Object
                 buy = 1000;
             }
 
-            TradeData newTrade = new TradeData()
+            objectStats.tradeData = new TradeData()
             {
                 source = objectStats.self,
                 buyPricePercent = buy,
@@ -131,7 +127,6 @@ public class FixedObject : Object
                 buying = objectConfig.Buying,
                 selling = objectConfig.Selling
             };
-            objectStats.tradeData = newTrade;
         }
 
         return objectStats.tradeData;
