@@ -251,7 +251,6 @@ public class Object : MonoBehaviour
         // None so its next step picks a task or target.
         if (magnitude <= objectConfig.BaseMoveSpeed)
         {
-            /* Density helper fix */
             if (objectStats.behaviourState == BehaviourState.Moving)
             {
                 objectStats.behaviourState = BehaviourState.None;
